@@ -2,6 +2,7 @@ using JsonFx.Json;
 using Dallatra.Core.Network;
 using Dallatra.Core.Utils;
 using Dallatra.SDK;
+using Sabitler = Dallatra.SDK.Sabitler;
 using System;
 using System.Text.RegularExpressions;
 

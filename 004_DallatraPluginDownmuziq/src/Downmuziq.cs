@@ -1,5 +1,6 @@
 using System;
 using Dallatra.SDK;
+using Sabitler = Dallatra.SDK.Sabitler;
 using Dallatra.Core.Utils;
 using Dallatra.Core.Network;
 using System.Text.RegularExpressions;

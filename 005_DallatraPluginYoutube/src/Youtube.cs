@@ -1,7 +1,5 @@
 using System;
 using JsonFx.Json;
-using JsonFx.Serialization;
-using Dallatra.Core.AppUtils;
 using Dallatra.Core.Network;
 using Dallatra.Core.Utils;
 using Dallatra.SDK;
