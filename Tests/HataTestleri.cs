@@ -22,16 +22,22 @@ namespace Dallatra.Tests
         }
 
         [Fact]
-        public void DailymotionBasliksizVeBilinmeyenVideo()
+        public void DailymotionBasliksizVeBilinmeyenVideoVeBosArama()
         {
             Assert.Equal(Mesajlar.BasarisizOldu, CozumlemeHatasi(new Dailymotion(), "http://www.dailymotion.com/video/x1", null));
             Assert.Equal(Mesajlar.BasarisizOldu, CozumlemeHatasi(new Dailymotion(), "http://www.dailymotion.com/video/x99"));
+            Dinleyici d = IsTestleri.Ara(new Dailymotion(), "yokboyle");
+            Assert.Empty(d.Sarkilar);
+            Assert.Equal(new[] { Mesajlar.SonuclarGetirilemedi }, d.Mesajlar);
         }
 
         [Fact]
-        public void SoundcloudParcaAdresiOlmayanVeBosArama()
+        public void SoundcloudParcaAdresiOlmayanBulunamayanVeBosArama()
         {
             Assert.Equal(Mesajlar.UrlCozumlenemedi, CozumlemeHatasi(new Soundcloud(), "http://www.youtube.com/watch?v=yt1"));
+            // a page the service does not have, then a page it has with a track id it does not
+            Assert.Equal(Mesajlar.UrlCozumlenemedi, CozumlemeHatasi(new Soundcloud(), "http://soundcloud.com/tarkan/yokboyle#99"));
+            Assert.Equal(Mesajlar.UrlCozumlenemedi, CozumlemeHatasi(new Soundcloud(), "http://soundcloud.com/tarkan/dudu#99"));
             Dinleyici d = IsTestleri.Ara(new Soundcloud(), "yokboyle");
             Assert.Empty(d.Sarkilar);
             Assert.Equal(new[] { Mesajlar.HataVar }, d.Mesajlar);

@@ -119,13 +119,14 @@ namespace Dallatra.Plugin.Dailymotion
                                     // reads it to decide whether to send the next page request.
                                     has_more = json.has_more;
                                     // A response with no list field makes this dynamic access
-                                    // throw a binder exception. That case is reported as no
-                                    // results, and the rest of the callback is skipped.
+                                    // throw a binder exception, and an empty list an index error.
+                                    // Both are reported as no results, and the rest of the
+                                    // callback is skipped.
                                     try
                                     {
                                         var test = json.list[0];
                                     }
-                                    catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException)
+                                    catch (Exception e) when (e is Microsoft.CSharp.RuntimeBinder.RuntimeBinderException || e is IndexOutOfRangeException)
                                     {
                                         AramaBitis(Sabitler.Mesajlar.SonuclarGetirilemedi, kelime);
                                         return;

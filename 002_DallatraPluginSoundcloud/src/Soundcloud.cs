@@ -87,8 +87,12 @@ namespace Dallatra.Plugin.Soundcloud
 
 									CozumlemeBitis(sarki, title, download_url);
 								}
+								else
+									CozumlemeBitisHata(sarki, Mesajlar.UrlCozumlenemedi);
 							});
 						}
+						else
+							CozumlemeBitisHata(sarki, Mesajlar.UrlCozumlenemedi);
 					});
 				}
 			}
@@ -134,7 +138,7 @@ namespace Dallatra.Plugin.Soundcloud
 		{
 			// Takes the value of the first JSON pair in one flat object, e.g.
 			// {"http_mp3_128_url":"X"} gives X; returns empty when nothing matches.
-			return new Regex(@"{"".*"":""(?<stream_url>(.*?))""}").Match(src).Groups["stream_url"].ToString();
+			return new Regex(@"{"".*?"":""(?<stream_url>(.*?))""[,}]").Match(src).Groups["stream_url"].ToString();
 		}
 
 		private void ParseIslemleriArama(string kelime, string src)

@@ -86,8 +86,8 @@ namespace Dallatra.Plugin.Mp3Skull
                                                  );
 
             // Spaces become underscores because the keyword is placed in the page path; other
-            // characters are inserted as given.
-            using (WebIslemleriAsync servis = new WebIslemleriAsync(new Uri(string.Format("http://mp3skull.com/mp3/{0}.html", kelime.Replace(" ","_"))), false, null, null, null, 0, null, null))
+            // characters are escaped so they stay inside the path.
+            using (WebIslemleriAsync servis = new WebIslemleriAsync(new Uri(string.Format("http://mp3skull.com/mp3/{0}.html", Uri.EscapeDataString(kelime.Replace(" ","_")))), false, null, null, null, 0, null, null))
             {
                 // Shared by every match of this one response, so results are numbered 1, 2, 3 in
                 // page order.

@@ -218,11 +218,11 @@ namespace Dallatra.Plugin.Youtube
             dynamic objWebTransform = reader.Read(src);
             try
             {
-                // Reading the first item makes a missing data, missing items or, where the
-                // reader's array throws a binder error, an empty list end the search as not found.
+                // Reading the first item makes a missing data, missing items or an empty list
+                // (a binder or an index error) end the search as not found.
                 var firstItem = objWebTransform.data.items[0];
             }
-            catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException)
+            catch (Exception e) when (e is Microsoft.CSharp.RuntimeBinder.RuntimeBinderException || e is IndexOutOfRangeException)
             {
                 AramaBitis(Mesajlar.ARANAMADI, kelime);
                 return;

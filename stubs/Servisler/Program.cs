@@ -200,7 +200,7 @@ namespace Dallatra.Servisler
                 return Sayfa(k => k.Permalink == "http://soundcloud.com" + yol, k => "<html><title>" + WebUtility.HtmlEncode(k.Baslik) + "</title></html>");
             var akis = Regex.Match(yol, "^/i1/tracks/([0-9]+)/streams$");
             if (adres.Host == "api.sndcdn.com" && akis.Success)
-                return Sayfa(k => k.No.ToString() == akis.Groups[1].Value, k => "{\"http_mp3_128_url\":\"https://ec-media.sndcdn.com/" + k.No + ".128.mp3\"}");
+                return Sayfa(k => k.No.ToString() == akis.Groups[1].Value, k => "{\"http_mp3_128_url\":\"https://ec-media.sndcdn.com/" + k.No + ".128.mp3\",\"preview_mp3_128_url\":\"https://ec-media.sndcdn.com/" + k.No + ".preview.mp3\"}");
             return (404, "Not Found");
         }
     }
