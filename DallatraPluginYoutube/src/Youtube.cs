@@ -101,7 +101,6 @@ namespace Dallatra.Plugin.Youtube
                                    }
                                    else
                                    {
-                                       var exc = x.Exception.Message;
                                        CozumlemeBitisHata(sarki, Mesajlar.BILGI_ALINAMADI);
                                    }
                                });
@@ -155,7 +154,7 @@ namespace Dallatra.Plugin.Youtube
 
             // Decoding after joining turns the still-encoded url value into a usable address with
             // the signature appended as its query.
-            var url1 = Araclar.UrlDecode(url + "?signature=" + sig);
+            var dosyaUrl = Araclar.UrlDecode(url + "?signature=" + sig);
             
             // This check runs after decoding, so an empty url or sig still ends in failure before
             // any result is reported.
@@ -165,7 +164,7 @@ namespace Dallatra.Plugin.Youtube
                 return;
             }
 
-            CozumlemeBitis(sarki, title, url1);
+            CozumlemeBitis(sarki, title, dosyaUrl);
         }
 
         private string VideoidGetir(string url)
@@ -195,7 +194,6 @@ namespace Dallatra.Plugin.Youtube
                     }
                     else
                     {
-                        var exc = x.Exception.Message;
                         AramaBitis(Mesajlar.ARANAMADI, kelime);
                     }
                 });
@@ -215,12 +213,12 @@ namespace Dallatra.Plugin.Youtube
                 return;
             }
             var reader = new JsonReader();
-            dynamic objWebTransform = reader.Read(src);
+            dynamic json = reader.Read(src);
             try
             {
                 // Reading the first item makes a missing data, missing items or an empty list
                 // (a binder or an index error) end the search as not found.
-                var firstItem = objWebTransform.data.items[0];
+                var firstItem = json.data.items[0];
             }
             catch (Exception e) when (e is Microsoft.CSharp.RuntimeBinder.RuntimeBinderException || e is IndexOutOfRangeException)
             {
@@ -230,17 +228,16 @@ namespace Dallatra.Plugin.Youtube
 
             // LocalID numbers results from 1 in feed order.
             int i = 1;
-            foreach (var item in objWebTransform.data.items)
+            foreach (var item in json.data.items)
             {
-                var newSarki = new Sarki
+                var sarki = new Sarki
                                    {
                                        LocalID = i++,
                                        VideoUrl = "http://www.youtube.com/watch?v=" + item.id,
                                        Baslik = item.title,
                                        Sure = TimeSpan.FromSeconds(item.duration).ToString("mm':'ss")
                                    };
-                newSarki.Servis = this;
-                var sarki = newSarki;
+                sarki.Servis = this;
                 AramaSonucGeldi(sarki, kelime);
             }
             // Signals completion only after every result has been reported.
