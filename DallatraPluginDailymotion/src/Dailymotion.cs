@@ -124,7 +124,7 @@ namespace Dallatra.Plugin.Dailymotion
                                     // callback is skipped.
                                     try
                                     {
-                                        var test = json.list[0];
+                                        var firstItem = json.list[0];
                                     }
                                     catch (Exception e) when (e is Microsoft.CSharp.RuntimeBinder.RuntimeBinderException || e is IndexOutOfRangeException)
                                     {
@@ -190,8 +190,7 @@ namespace Dallatra.Plugin.Dailymotion
 
         private static string ParseSequenceStr(string src)
         {
-            var test = new Regex(@"\""sequence\"":\""([^<>\""]*?)\""").Match(src).Groups["sequence"].ToString();
-            return test;
+            return new Regex(@"\""sequence\"":\""([^<>\""]*?)\""").Match(src).Groups["sequence"].ToString();
         }
     }
 }

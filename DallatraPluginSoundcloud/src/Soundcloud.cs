@@ -153,7 +153,7 @@ namespace Dallatra.Plugin.Soundcloud
 			dynamic json = reader.Read(src);
 			// Indexing probes whether the result is an array; an object reply (such as an error
 			// body) throws the binder exception.
-			try { var hata = json[0]; }
+			try { var firstItem = json[0]; }
 			catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException)
 			{
 				AramaBitis(Mesajlar.HataVar, kelime);
@@ -167,11 +167,11 @@ namespace Dallatra.Plugin.Soundcloud
 				// LocalID numbers the results from 1 in response order.
 				sarki.LocalID = sayac++;
 				// Appends "#id" so that Cozumle can later extract the track id from this URL.
-				sarki.VideoUrl = (string)string.Format("{0}#{1}", item.permalink_url, item.id);
-				sarki.Baslik = (string)item.title;
+				sarki.VideoUrl = string.Format("{0}#{1}", item.permalink_url, item.id);
+				sarki.Baslik = item.title;
 				// Duration is in milliseconds, e.g. 215000 gives "03:35"; the hour part is
 				// dropped, so 3725000 shows "02:05".
-				sarki.Sure = ((TimeSpan)(TimeSpan.FromMilliseconds(item.duration))).ToString("mm':'ss");
+				sarki.Sure = TimeSpan.FromMilliseconds(item.duration).ToString("mm':'ss");
 				sarki.Servis = this;
 				AramaSonucGeldi(sarki, kelime);
 			}
