@@ -87,12 +87,12 @@ namespace Dallatra.Plugin.Mp3Skull
 
             // Spaces become underscores because the keyword is placed in the page path; other
             // characters are escaped so they stay inside the path.
-            using (WebIslemleriAsync servis = new WebIslemleriAsync(new Uri(string.Format("http://mp3skull.com/mp3/{0}.html", Uri.EscapeDataString(kelime.Replace(" ","_")))), false, null, null, null, 0, null, null))
+            using (WebIslemleriAsync istek = new WebIslemleriAsync(new Uri(string.Format("http://mp3skull.com/mp3/{0}.html", Uri.EscapeDataString(kelime.Replace(" ","_")))), false, null, null, null, 0, null, null))
             {
                 // Shared by every match of this one response, so results are numbered 1, 2, 3 in
                 // page order.
                 int id = 1;
-                servis.GET(delegate(WebIslemleriCallbackDurum x)
+                istek.GET(delegate(WebIslemleriCallbackDurum x)
                 {
                     if (x.Exception == null)
                     {
